@@ -10,11 +10,11 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using FhpSLib;
-using static MoreContentDatas;
+using static MoreContent.MoreContentDatas;
 using DM;
 using Landfall.TABS.Workshop;
 using HarmonyLib;
-using Debug = MoreContentDatas.Tools.Debug;
+using Debug = MoreContent.MoreContentDatas.Tools.Debug;
 
 namespace MoreContent
 {
