@@ -1,5 +1,6 @@
 // Stand-in for BepInEx, the plug-in loader: the attribute by which the host finds a plug-in class,
-// and the plug-in base class. Loading itself is the host's part (example/).
+// and the plug-in base class. Loading itself is the host's part (example/). BepInEx.Configuration,
+// only named in a using, holds one internal Marker class.
 using System;
 using UnityEngine;
 

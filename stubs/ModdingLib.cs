@@ -1,6 +1,7 @@
 // Stand-in for the modding library (FhpSLib, SLMA): HelpLibrary reads and writes the game's own
 // content lists, SLMALoader names the game's live blueprints and sprites, and SLMATool copies a
-// blueprint. SLMALoader and SLMATool stand in the global namespace, where src/ finds them.
+// blueprint. SLMALoader and SLMATool stand in the global namespace, where src/ finds them. A
+// namespace that src/ only names in a using holds one internal Marker class.
 using System.Collections.Generic;
 using System.Linq;
 using DM;
