@@ -20,7 +20,8 @@ public class SZ : MonoBehaviour
 {
     public void Start()
     {
-        // The spawned visual removes itself five seconds after it starts.
-        Destroy(gameObject.transform.gameObject,5f);
+        // The spawned visual removes the holder it was spawned under, and so itself, five seconds
+        // after it starts.
+        Destroy(gameObject.transform.parent.gameObject,5f);
     }
 }

@@ -194,12 +194,14 @@ public class JobTests
         Host.Hit(weapon);
 
         var sz = Resources.FindObjectsOfTypeAll<SZ>().Single();
+        var holder = sz.transform.parent.gameObject;
         Assert.Equal(new Vector3(1, 2, 3), sz.transform.position);
         Assert.False(weapon);
         Host.Frames(4, 1f);
         Assert.True(sz);
         Host.Frames(2, 1f);
         Assert.False(sz);
+        Assert.False(holder);
     }
 
     [Fact]
