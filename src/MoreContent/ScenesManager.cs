@@ -17,7 +17,7 @@ namespace MoreContent
         /// Subscribes in the constructor and never unsubscribes, so each instance gets every later
         /// scene load.
         /// </summary>
-        public ScenesManager() => SceneManager.sceneLoaded += new UnityEngine.Events.UnityAction<Scene, LoadSceneMode>(this.SceneLoaded);
+        public ScenesManager() => SceneManager.sceneLoaded += SceneLoaded;
         public void SceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
         {
             if(scene.name == "UnitCreator_GamepadUI")
@@ -73,8 +73,6 @@ namespace MoreContent
             public static List<string> texts = null;
             public void Update()
             {
-                var gameObject = base.gameObject;
-
                 // Only keys gathered in Start are checked; a cell whose key is in that list and
                 // not yet unlocked in the save gets the secret icon and loses its button, jiggle
                 // and cell behaviour. Nothing turns them back on here, so an unlock takes effect
