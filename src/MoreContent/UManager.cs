@@ -28,7 +28,7 @@ namespace MoreContent
         public static string modder = "BriveRa";
         private static string com;
         public static List<GameObject> weapons = new List<GameObject>();
-        private static string[] Fan;
+        private static string[] translations;
         /// <summary>
         /// The Edit and CodeAfterSpawn hooks do nothing yet and only keep their signatures so
         /// callers can bind to them.
@@ -165,8 +165,8 @@ namespace MoreContent
             // "Sword=剑=剣" gives the key "Sword", English "Sword", Chinese "剑" and Japanese "剣". An
             // entry with more than 8 fields throws KeyNotFoundException at La[j]. Empty entries
             // are dropped by RemoveEmptyEntries.
-            Fan = TA.text.Split(new[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string text in Fan)
+            translations = TA.text.Split(new[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (string text in translations)
             {
                 for (int j = 0; j < text.Split('=').Length; j++)
                 {
