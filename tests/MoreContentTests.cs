@@ -14,12 +14,12 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class MoreContentTests
 {
     readonly StringWriter log = new StringWriter();
 
     /// <summary>Each test starts from an empty world: tests share the engine's and the plug-in's static state.</summary>
-    public JobTests()
+    public MoreContentTests()
     {
         foreach (var o in Resources.FindObjectsOfTypeAll<Object>()) Object.Destroy(o);
         typeof(SceneManager).GetField("sceneLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
